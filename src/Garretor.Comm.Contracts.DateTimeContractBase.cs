@@ -1,0 +1,9 @@
+using System;
+
+namespace Garretor.Comms.Contracts
+{
+    public class DateTimeContractBase
+    {
+        public DateTime Value { get; set; }
+    }
+}
