@@ -36,7 +36,7 @@ namespace Garretor.Comms.Heartbeats
         }
         #endregion
 
-        public void Start() => _timer = new Timer(_ => { OnRefreshLocalHeartbeat(); OnCheckRemoteHeartbeat(); }, null, 0, Config.Interval);
+        public void Start() => _timer = new Timer(_ => { lock (this) { OnRefreshLocalHeartbeat(); OnCheckRemoteHeartbeat(); } }, null, 0, Config.Interval);
 
         public void Stop() => _timer?.Dispose();
 
