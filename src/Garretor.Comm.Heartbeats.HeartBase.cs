@@ -51,7 +51,6 @@ namespace Garretor.Comms.Heartbeats
 
         public TAddress RemoteAddress { get; set; }
 
-        /// <summary>超时（秒）</summary>
         public double Timeout { get; set; }
 
         /// <summary>间隔（毫秒）</summary>

@@ -37,6 +37,8 @@ namespace Garretor.Comms.Heartbeats
 
         private DateTime? _lastRemoteDateTime = null;
 
+        private DateTime _lastChangeTime;
+
         protected override void OnCheckRemoteHeartbeat()
         {
             ExecuteResult<TDateTime> result = NoInteractionCommunicator.GetData<TDateTime>(Config.RemoteAddress);
@@ -50,12 +52,14 @@ namespace Garretor.Comms.Heartbeats
                     // only once a later read shows a different value, so a stale value left in the
                     // channel does not count as the peer being alive.
                     _lastRemoteDateTime = result.Result.Value;
+                    _lastChangeTime = DateTime.Now;
                 }
                 else
                 {
                     if (_lastRemoteDateTime != result.Result.Value)
                     {
                         _lastRemoteDateTime = result.Result.Value;
+                        _lastChangeTime = DateTime.Now;
 
                         if (RemoteIsOnline == false)
                         {
@@ -72,14 +76,12 @@ namespace Garretor.Comms.Heartbeats
 
             if (_lastRemoteDateTime != null)
             {
-                // The peer's own written time is compared with the local clock, so any offset
-                // between the two clocks shifts when the timeout fires. Timeout is in seconds.
-                if ((DateTime.Now - _lastRemoteDateTime.Value).TotalSeconds > Config.Timeout)
+                // Timeout is in seconds.
+                if (RemoteIsOnline && (DateTime.Now - _lastChangeTime).TotalSeconds > Config.Timeout)
                 {
                     RemoteIsOnline = false;
                     Logger.LogWarning("远端心跳超时.");
 
-                    // This is raised on every check while the value stays stale, not just once.
                     RemoteOffLine?.Invoke(this, EventArgs.Empty);
                 }
             }
