@@ -3,7 +3,6 @@ using Microsoft.Extensions.Logging;
 using Garretor.Comms.Accessors;
 using Garretor.Comms.Communicators;
 using Garretor.Comms.Contracts;
-using Garretor.Comms.Heartbeats;
 
 namespace Garretor.Comms.Heartbeats
 {
